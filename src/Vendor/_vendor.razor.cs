@@ -162,7 +162,7 @@ namespace ZalviLor.Views.Shared.Components.Vendor
             {
                 string BTypeapiUrl = apiUrl + "/api/ApiBusinessType/BusinessTypeListv2";
                 HttpClient client = new HttpClient();
-                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue(ApiKey);
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", ApiKey);
 
                 string jsonResponse = await client.GetStringAsync(BTypeapiUrl);
 
