@@ -7,5 +7,11 @@ namespace ZalviLor.Controllers
         public IActionResult Index() => View();
 
         public Task<ContentResult> GetPosition() => Api("/api/ApiRegister/PositionList");
+
+        /// <summary>
+        /// The user form's values for user id.
+        /// </summary>
+        [HttpPost]
+        public Task<ContentResult> UpdateUser(Dictionary<string, string> data) => Api("/api/ApiRegister/UpdateUser", data);
     }
 }

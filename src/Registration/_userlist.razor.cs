@@ -285,6 +285,27 @@ namespace ZalviLor.Views.Shared.Components.Registration
         async Task CorporateOnchange(string id, string corporateId) {
             await JS.InvokeVoidAsync("CorporateOnchange");
         }
+        private DotNetObjectReference<_userlist> objRef;
+        protected override void OnInitialized()
+        {
+            objRef = DotNetObjectReference.Create(this);
+        }
+        /// <summary>
+        /// The script keeps the reference in window.blazorComponentRef and calls JsFinishedSubmit
+        /// after saving a user.
+        /// </summary>
+        protected override async Task OnAfterRenderAsync(bool firstRender)
+        {
+            if (firstRender)
+            {
+                await JS.InvokeVoidAsync("setBlazorRef", objRef);
+            }
+        }
+        [JSInvokable]
+        public async Task JsFinishedSubmit()
+        {
+            await GetList();
+        }
         #endregion
     }
 }

@@ -6,7 +6,7 @@ function notifyMsg(title, message, color, icon) {
 
 // BlockUI options of the save and delete flows. The delete flows never call $.unblockUI, so the
 // overlay lifts by itself.
-var reloadLoading = { message: '<h4>Please wait...</h4>', timeout: 1500 };
+var reloadLoading = { message: '<h4>Please wait...</h4>', timeout: 1500, baseZ: 2000 };
 
 // Fills a select with one option a row of a list, its id as the value.
 function fillOptions(url, select, text) {
