@@ -180,7 +180,7 @@ namespace ZalviLor.Views.Shared.Components.Vendor
             }
         }
 
-        private class BusinessTypeBlazorVM
+        public class BusinessTypeBlazorVM
         {
             public int Id { get; set; }
             public string BusinessTypeName { get; set; }
@@ -262,6 +262,7 @@ namespace ZalviLor.Views.Shared.Components.Vendor
             // TotalPage arrives as a double and goes through its string form, so a value of 4
             // becomes "4" and parses to 4.
             TotalPages = int.Parse(_items.TotalPage.ToString() ?? "0");
+            StateHasChanged();
 
         }
 
@@ -445,10 +446,6 @@ namespace ZalviLor.Views.Shared.Components.Vendor
         private async Task VendorFilteredByStatus()
         {
             showLoading = true;
-            // The 2000 ms wait keeps the spinner visible before the reload. The page script clicks
-            // this button twice after an activate or deactivate, which toggles the status and
-            // back, so each such action waits about 4 s.
-            await Task.Delay(2000);
 
             if (viewStatus == "Inactive")
             {
@@ -457,6 +454,10 @@ namespace ZalviLor.Views.Shared.Components.Vendor
             else{
                 viewStatus = "Inactive";
             }
+            // The 2000 ms wait keeps the spinner visible before the reload. The page script clicks
+            // this button twice after an activate or deactivate, which toggles the status and
+            // back before either reload starts, so both reloads ask for the same list.
+            await Task.Delay(2000);
             await LoadVendorsAsync();
 
             showLoading = false;
