@@ -19,11 +19,7 @@ public class OfferingTests(AppFixture app) : ScreenTest(app)
     public async Task Search_narrows_offerings_and_a_miss_shows_no_record()
     {
         var page = await Open("/Offering");
-        await SearchFor(page, "holiday");
-        await Expect(page.Locator("#offering-table tbody tr")).ToHaveCountAsync(3);
-        await Expect(Row(page, "Holiday")).ToHaveCountAsync(3);
-        await SearchFor(page, "no such offering");
-        await Expect(page.Locator("#offering-table tbody")).ToHaveTextAsync("No Record Found!");
+        await SearchNarrows(page, "#offering-table", "holiday", 3);
     }
 
     [Fact]

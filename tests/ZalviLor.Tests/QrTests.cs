@@ -1,6 +1,4 @@
-using Microsoft.Playwright;
 using Xunit;
-using static Microsoft.Playwright.Assertions;
 
 namespace ZalviLor.Tests;
 
@@ -17,11 +15,7 @@ public class QrTests(AppFixture app) : ScreenTest(app)
     public async Task Search_narrows_the_scan_trail_and_a_miss_shows_no_record()
     {
         var page = await Open("/QR");
-        await SearchFor(page, "osaka");
-        await Expect(page.Locator("tbody tr")).ToHaveCountAsync(7);
-        await Expect(page.Locator("tbody td:nth-child(4)", new() { HasText = "Osaka" })).ToHaveCountAsync(7);
-        await SearchFor(page, "no such place");
-        await Expect(page.Locator("tbody")).ToHaveTextAsync("No Record Found!");
+        await SearchNarrows(page, "table", "osaka", 7);
     }
 
     [Fact]

@@ -19,11 +19,7 @@ public class RegisterTests(AppFixture app) : ScreenTest(app)
     public async Task Search_narrows_users_and_a_miss_shows_no_record()
     {
         var page = await Open("/Register");
-        await SearchFor(page, "rivera");
-        await Expect(Rows(page)).ToHaveCountAsync(3);
-        await Expect(Rows(page).Filter(new() { HasText = "Rivera" })).ToHaveCountAsync(3);
-        await SearchFor(page, "no such user");
-        await Expect(page.Locator("#register-table tbody")).ToHaveTextAsync("No Record Found!");
+        await SearchNarrows(page, "#register-table", "rivera", 3);
     }
 
     [Fact]

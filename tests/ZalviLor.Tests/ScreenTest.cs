@@ -12,11 +12,28 @@ public abstract class ScreenTest(AppFixture app)
 {
     protected Task<IPage> Open(string path) => app.OpenAsync(path);
 
+    /// <summary>
+    /// Types a search and commits it. Typing and committing each start a load, so it waits for both
+    /// to land before the next step: a later answer would draw its search back into the box.
+    /// </summary>
     protected static async Task SearchFor(IPage page, string text)
     {
         var search = page.Locator("input[style^='padding: 8px']");
         await search.FillAsync(text);
         await search.PressAsync("Enter");
+        await page.WaitForTimeoutAsync(500);
+    }
+
+    /// <summary>
+    /// A search keeps the rows that hold the text; one that matches nothing shows "No Record Found!".
+    /// </summary>
+    protected static async Task SearchNarrows(IPage page, string table, string text, int count)
+    {
+        await SearchFor(page, text);
+        await Expect(page.Locator(table + " tbody tr")).ToHaveCountAsync(count);
+        await Expect(page.Locator(table + " tbody tr", new() { HasText = text })).ToHaveCountAsync(count);
+        await SearchFor(page, "no such row");
+        await Expect(page.Locator(table + " tbody")).ToHaveTextAsync("No Record Found!");
     }
 
     /// <summary>

@@ -33,11 +33,7 @@ public class VendorTests(AppFixture app) : ScreenTest(app)
     public async Task Search_narrows_vendors_and_a_miss_shows_no_record()
     {
         var page = await Open("/Vendor");
-        await SearchFor(page, "spa");
-        await Expect(Rows(page)).ToHaveCountAsync(3);
-        await Expect(Rows(page).Filter(new() { HasText = "Spa" })).ToHaveCountAsync(3);
-        await SearchFor(page, "no such vendor");
-        await Expect(page.Locator("#vendor-table tbody")).ToHaveTextAsync("No Record Found!");
+        await SearchNarrows(page, "#vendor-table", "spa", 3);
     }
 
     [Fact]
