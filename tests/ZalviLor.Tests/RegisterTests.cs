@@ -78,8 +78,6 @@ public class RegisterTests(AppFixture app) : ScreenTest(app)
         await Expect(page.Locator("#registermodal")).ToBeHiddenAsync();
         await Expect(Rows(page)).ToContainTextAsync("Ben Santiago");
         await Expect(Rows(page)).ToContainTextAsync("Director");
-        await Rows(page).Locator(".tbl-edit").ClickAsync();
-        await Expect(page.Locator("#lname")).ToHaveValueAsync("Santiago");
-        await Expect(page.Locator("#upload-image-preview")).ToContainTextAsync("Photo Preview");
+        await Expect(Rows(page).Locator("img")).ToHaveAttributeAsync("src", "/assets/img/bensantos.png");
     }
 }
