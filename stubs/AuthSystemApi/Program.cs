@@ -154,12 +154,7 @@ app.MapPost("/api/ApiRegister/GetCorpUserListId", async (HttpRequest request) =>
 
 app.MapPost("/api/ApiRegister/UpdateUser", async (HttpRequest request) =>
 {
-    var body = await Body(request);
-    var user = Find("users", Text(body, "id"));
-    if (user == null)
-        return Json(new { stats = "User not found" });
-    body.Remove("id");
-    Merge(user, body);
+    Save("users", await Body(request), new JObject());
     return Json(new { stats = "Successfully Updated" });
 });
 
@@ -192,8 +187,6 @@ app.MapPost("/api/ApiVendor/SaveVendor", async (HttpRequest request) =>
 app.MapPost("/api/ApiVendor/DeleteVendorInfo", async (HttpRequest request) =>
 {
     var vendor = Find("vendors", Text(await Body(request), "id"));
-    if (vendor == null)
-        return Json(new { stats = "Vendor not found" });
     if (Text(vendor, "status") == "Active")
     {
         vendor["status"] = "Inactive";

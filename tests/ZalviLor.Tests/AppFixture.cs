@@ -29,13 +29,6 @@ public sealed class AppFixture : IAsyncLifetime
         return dir;
     }
 
-    public static HttpClient ApiClient()
-    {
-        var client = new HttpClient();
-        client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", ApiKey);
-        return client;
-    }
-
     public async Task InitializeAsync()
     {
         foreach (var project in new[] { "stubs/AuthSystemApi", "src" })
@@ -46,7 +39,8 @@ public sealed class AppFixture : IAsyncLifetime
             if (tries == 120) throw new TimeoutException("The app did not start.");
             await Task.Delay(500);
         }
-        using var api = ApiClient();
+        using var api = new HttpClient();
+        api.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", ApiKey);
         for (var i = 0; i < 170; i++)
             await api.PostAsync(Api + "/api/ApiNotifcation/PostNotification",
                 new StringContent($"{{\"Details\":\"Pager row {i}\",\"Module\":\"Test\"}}", Encoding.UTF8, "application/json"));
