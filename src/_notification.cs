@@ -53,9 +53,8 @@ namespace ZalviLor.Views.Shared.Components
             builder.AddAttribute(2, "class", "dataTables_wrapper no-footer");
             builder.AddAttribute(3, "style", "width:100%");
 
-            // Stays null until the first load finishes. A failed HTTP call returns before
-            // assignment, so the "Loading..." text stays up for good after an error on the first
-            // load.
+            // Stays null until the first load finishes. A failed first load gives an empty page,
+            // so the "Loading..." text does not stay up after an error.
             if (notifications == null)
             {
                 builder.AddMarkupContent(4, "<p><em>Loading...</em></p>");
@@ -96,7 +95,7 @@ namespace ZalviLor.Views.Shared.Components
                         builder.CloseElement();
                         builder.OpenElement(20, "td");
                         // Dates are shown day first, for example 07/03/2024 for 7 March.
-                        builder.AddContent(21, item.DateCreated.ToString("dd/MM/yyyy"));
+                        builder.AddContent(21, item.DateCreated.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture));
                         builder.CloseElement();
                         builder.CloseElement();
                     }
@@ -270,13 +269,25 @@ namespace ZalviLor.Views.Shared.Components
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", ApiKey);
                 StringContent content = new StringContent(JsonConvert.SerializeObject(_DataPagination), Encoding.UTF8, "application/json");
 
-                using HttpResponseMessage response = await client.PostAsync(url, content);
+                HttpResponseMessage? sent = null;
+                try
+                {
+                    sent = await client.PostAsync(url, content);
+                }
+                catch (HttpRequestException ex)
+                {
+                    Console.WriteLine("API Error: " + ex.Message);
+                }
+                // A network error is handled as a failed call.
+                using HttpResponseMessage response = sent ?? new HttpResponseMessage(System.Net.HttpStatusCode.ServiceUnavailable);
                 {
                     string responseBody = await response.Content.ReadAsStringAsync();
 
+                    // A failed call keeps the page on screen; a failed first load gives the empty page.
                     if (!response.IsSuccessStatusCode)
                     {
                         Console.WriteLine("API Error: " + responseBody);
+                        notifications ??= new PagedItems();
                         return;
                     }
 
@@ -296,9 +307,10 @@ namespace ZalviLor.Views.Shared.Components
                 // turns off both Previous and Next.
                 notifications = request?.Count > 0 ? request[0] : new PagedItems();
                 // Example with pageSize 15 and page 3: ToPage is 45 and FromPage is 31. ToPage is
-                // not clamped to TotalRecord on the last page.
+                // clamped to TotalRecord on the last page.
                 ToPage = pageSize * notifications.CurrentPage;
                 FromPage = ToPage - (pageSize - 1);
+                ToPage = Math.Min(ToPage, notifications.TotalRecord);
                 // TotalPage comes back as a double and is parsed through its string form, so a
                 // fractional value would throw here.
                 TotalPages = int.Parse(notifications.TotalPage.ToString() ?? "0");

@@ -290,21 +290,32 @@ namespace ZalviLor.Views.Shared.Components
                 sorting = new { sortBy, sort }
             };
             var list = new List<PagedItems>();
-            HttpClient client = new HttpClient();
+            HttpClient client = Http;
             var url = apiUrl + "/api/ApiAuditTrail/QRTrailList";
             // The API key is sent as a bearer token on every request.
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", ApiKey);
             var jsonContent = new StringContent(JsonConvert.SerializeObject(parameters), Encoding.UTF8, "application/json");
-            using (var response = await client.PostAsync(url, jsonContent))
+            HttpResponseMessage? sent = null;
+            try
+            {
+                sent = await client.PostAsync(url, jsonContent);
+            }
+            catch (HttpRequestException ex)
+            {
+                Console.WriteLine("API Error: " + ex.Message);
+            }
+            // A network error is handled as a failed call.
+            using (var response = sent ?? new HttpResponseMessage(System.Net.HttpStatusCode.ServiceUnavailable))
             {
                 string jsonData = await response.Content.ReadAsStringAsync();
 
 
                 // On a non-success status _list keeps its previous value and the view does not
-                // update.
+                // update; a failed first load gives the empty list, so the page leaves "Loading...".
                 if (!response.IsSuccessStatusCode)
                 {
                     Console.WriteLine("API Error: " + jsonData);
+                    _list ??= new PagedItems();
                     return;
                 }
 
@@ -319,14 +330,14 @@ namespace ZalviLor.Views.Shared.Components
                 }
             }
             // The backend answers with a list of page objects and only the first is used; on a
-            // failed call, a parse error or an empty list this becomes an empty PagedItems, so the
-            // table renders with zero records instead of staying on "Loading...".
+            // parse error or an empty list this becomes an empty PagedItems, so the table renders
+            // with zero records instead of staying on "Loading...".
             this._list = list?.Count > 0 ? list[0] : new PagedItems();
-            // The range shown is derived from the page size, not from the rows returned: on page 3
-            // with 15 per page, ToPage is 45 and FromPage is 31, even when the last page holds
-            // fewer rows.
+            // The range shown is derived from the page size: on page 3 with 15 per page, FromPage
+            // is 31 and ToPage is 45, or the total when the last page holds fewer rows.
             ToPage = pageSize * _list.CurrentPage;
             FromPage = ToPage - (pageSize - 1);
+            ToPage = Math.Min(ToPage, _list.TotalRecord);
             // TotalPage arrives as a double and is turned into an int by parsing its text, so a
             // whole number such as 4 parses to 4, while a fractional value would make int.Parse
             // throw.
@@ -340,6 +351,8 @@ namespace ZalviLor.Views.Shared.Components
         private async void search(ChangeEventArgs e)
         {
             searchText = e.Value?.ToString();
+            // A new search starts at its first page, which always exists.
+            pageNumber = 1;
             await GetList();
         }
         private bool CanGoPrev => _list?.CurrentPage > 1;

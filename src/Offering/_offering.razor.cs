@@ -39,6 +39,7 @@ namespace ZalviLor.Views.Shared.Components.Offering
         private string searchValue = "";
         private PagedItems offerings;
         private DotNetObjectReference<_offering> objRef;
+        private int loadCount;
         private async Task LoadTablesAsync()
         {
 
@@ -53,19 +54,37 @@ namespace ZalviLor.Views.Shared.Components.Offering
                 sort = new { sortBy = sortBy, sort = sort }
             };
             List<PagedItems>? result = new List<PagedItems>();
-            var client = new HttpClient();
+            var client = Http;
             var apiF1Url = apiUrl + "/api/ApiOffering/CMSOfferingListV2";
 
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", ApiKey);
 
             var content = new StringContent(JsonConvert.SerializeObject(payload), Encoding.UTF8, "application/json");
-            using var response = await client.PostAsync(apiF1Url, content);
+            var load = ++loadCount;
+            HttpResponseMessage? sent = null;
+            try
+            {
+                sent = await client.PostAsync(apiF1Url, content);
+            }
+            catch (HttpRequestException ex)
+            {
+                Console.WriteLine("API Error: " + ex.Message);
+            }
+            // A network error is handled as a failed call.
+            using var response = sent ?? new HttpResponseMessage(System.Net.HttpStatusCode.ServiceUnavailable);
             var responseString = await response.Content.ReadAsStringAsync();
+            // The answer of a load that a later one has overtaken is dropped, so the table follows
+            // the newest search.
+            if (load != loadCount)
+            {
+                return;
+            }
             // On a non-success status the method returns before touching offerings, so the
-            // previous page stays on screen, or "Loading..." on first load.
+            // previous page stays on screen, or the empty page on first load.
             if (!response.IsSuccessStatusCode)
             {
                 Console.WriteLine("API Error: " + responseString);
+                offerings ??= new PagedItems();
                 return;
             }
 
@@ -82,10 +101,11 @@ namespace ZalviLor.Views.Shared.Components.Offering
             // "Loading..." state.
             offerings = result != null && result.Count > 0 ? result[0] : new PagedItems() { }; ;
             // Worked example with pageSize 12 and CurrentPage 3: ToPage = 36 and FromPage = 36 -
-            // 11 = 25, giving "Showing 25 to 36".
+            // 11 = 25, giving "Showing 25 to 36", or to the total on a shorter last page.
             ToPage = pageSize * offerings.CurrentPage;
        
             FromPage = ToPage - (pageSize - 1);
+            ToPage = Math.Min(ToPage, offerings.TotalRecord);
             // TotalPage arrives as a double; a whole value such as 3.0 prints as "3" and parses to
             // 3 for the page buttons.
             TotalPages = int.Parse(offerings.TotalPage.ToString());
@@ -247,6 +267,7 @@ namespace ZalviLor.Views.Shared.Components.Offering
         private async void search(ChangeEventArgs e)
         {
             searchValue = e.Value?.ToString();
+            pageNumber = 1;
             await LoadTablesAsync();
         }
         /// <summary>
@@ -257,10 +278,12 @@ namespace ZalviLor.Views.Shared.Components.Offering
             get => searchValue;
             set
             {
-                // A reload is skipped when the value did not change.
+                // A reload is skipped when the value did not change. A new search starts at its
+                // first page, which always exists.
                 if (searchValue != value)
                 {
                     searchValue = value;
+                    pageNumber = 1;
                     OnSearchChanged(); // Call the method when the value changes
                 }
             }

@@ -68,16 +68,19 @@ namespace ZalviLor.Views.Shared.Components.Registration
         private async void OnChangeGender(ChangeEventArgs e)
         {
             selectedGender = e.Value.ToString();
+            pageNumber = 1;
             await GetList();
         }
         private async void OnChangeStatus(ChangeEventArgs e)
         {
             selectedStatus = e.Value.ToString();
+            pageNumber = 1;
             await GetList();
         }
         private async void OnChangeVIP(ChangeEventArgs e)
         {
             selectedVIP = e.Value.ToString();
+            pageNumber = 1;
             await GetList();
         }
         private string apiUrl
@@ -121,11 +124,13 @@ namespace ZalviLor.Views.Shared.Components.Registration
         }
         private async Task OnChangeCallList()
         {
+            pageNumber = 1;
             await GetList();
         }
         private async void OnChangePosition(ChangeEventArgs e)
         {
             selectedPosition = e.Value.ToString();
+            pageNumber = 1;
             await GetList();
         }
         /// <summary>
@@ -179,18 +184,29 @@ namespace ZalviLor.Views.Shared.Components.Registration
                 FilterGender = "",
             };
             List<PagedItems>? list = new List<PagedItems>();
-            HttpClient httpClient = new HttpClient();
+            HttpClient httpClient = Http;
             var endpoint = apiUrl + "/api/ApiRegister/UserList";
             httpClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", ApiKey);
             var newPostJson = new StringContent(JsonConvert.SerializeObject(pm), System.Text.Encoding.UTF8, "application/json");
-            using (var response = await httpClient.PostAsync(endpoint, newPostJson))
+            HttpResponseMessage? sent = null;
+            try
+            {
+                sent = await httpClient.PostAsync(endpoint, newPostJson);
+            }
+            catch (HttpRequestException ex)
+            {
+                Console.WriteLine("API Error: " + ex.Message);
+            }
+            // A network error is handled as a failed call.
+            using (var response = sent ?? new HttpResponseMessage(System.Net.HttpStatusCode.ServiceUnavailable))
             {
                 string apiResponse = await response.Content.ReadAsStringAsync();
                 // A failed call returns before _list is set. The table keeps the previous results,
-                // or stays on "Loading..." if nothing has loaded yet.
+                // or shows the empty list if nothing has loaded yet.
                 if (!response.IsSuccessStatusCode)
                 {
                     Console.WriteLine("API Error: " + apiResponse);
+                    _list ??= new PagedItems();
                     return;
                 }
                 try
@@ -208,9 +224,10 @@ namespace ZalviLor.Views.Shared.Components.Registration
             // a blank PagedItems, so TotalRecord is 0 and the paging bar gets the d-none class.
             _list = list != null && list.Count > 0 ? list[0] : new PagedItems();
             // This derives the range shown in the footer. With pageSize 15 and CurrentPage 3,
-            // ToPage is 45 and FromPage is 31. ToPage is not capped at TotalRecord.
+            // ToPage is 45 and FromPage is 31. ToPage is capped at TotalRecord.
             ToPage = pageSize * _list.CurrentPage;
             FromPage = ToPage - (pageSize - 1);
+            ToPage = Math.Min(ToPage, _list.TotalRecord);
             // TotalPage arrives as a double. It goes through its string form, so 4.0 becomes "4"
             // and parses to 4. A value with a fraction would not parse.
             TotalPages = int.Parse(_list.TotalPage.ToString() ?? "0");
@@ -219,6 +236,7 @@ namespace ZalviLor.Views.Shared.Components.Registration
         private async void search(ChangeEventArgs e)
         {
             searchText = e.Value?.ToString();
+            pageNumber = 1;
             await GetList();
         }
         #region Pagination

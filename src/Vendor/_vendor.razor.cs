@@ -153,6 +153,7 @@ namespace ZalviLor.Views.Shared.Components.Vendor
                 }
             }
 
+            pageNumber = 1;
             await LoadVendorsAsync();
         }
 
@@ -161,7 +162,7 @@ namespace ZalviLor.Views.Shared.Components.Vendor
             try
             {
                 string BTypeapiUrl = apiUrl + "/api/ApiBusinessType/BusinessTypeListv2";
-                HttpClient client = new HttpClient();
+                HttpClient client = Http;
                 client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", ApiKey);
 
                 string jsonResponse = await client.GetStringAsync(BTypeapiUrl);
@@ -198,6 +199,7 @@ namespace ZalviLor.Views.Shared.Components.Vendor
 
         private PagedItems _items;
 
+        private int loadCount;
         private async Task LoadVendorsAsync()
         {
 
@@ -218,7 +220,7 @@ namespace ZalviLor.Views.Shared.Components.Vendor
             };
 
             var response = new List<PagedItems>();
-            HttpClient client = new HttpClient();
+            HttpClient client = Http;
             string url = apiUrl + "/api/ApiVendor/VendorListCMS";
 
             client.DefaultRequestHeaders.Authorization =
@@ -227,14 +229,33 @@ namespace ZalviLor.Views.Shared.Components.Vendor
             var json = JsonConvert.SerializeObject(searchRequest);
             var content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
 
-            using var response2 = await client.PostAsync(url, content);
+            var load = ++loadCount;
+            HttpResponseMessage? sent = null;
+            try
+            {
+                sent = await client.PostAsync(url, content);
+            }
+            catch (HttpRequestException ex)
+            {
+                Console.WriteLine("API Error: " + ex.Message);
+            }
+            // A network error is handled as a failed call.
+            using var response2 = sent ?? new HttpResponseMessage(System.Net.HttpStatusCode.ServiceUnavailable);
             var responseContent = await response2.Content.ReadAsStringAsync();
 
+            // The answer of a load that a later one has overtaken is dropped, so the table follows
+            // the newest search.
+            if (load != loadCount)
+            {
+                return;
+            }
+
             // On a non-success status this returns before _items is touched, so the previously
-            // loaded page stays on screen.
+            // loaded page stays on screen; a failed first load gives the empty page.
             if (!response2.IsSuccessStatusCode)
             {
                 Console.WriteLine("API Error: " + responseContent);
+                _items ??= new PagedItems();
                 return;
             }
 
@@ -255,10 +276,11 @@ namespace ZalviLor.Views.Shared.Components.Vendor
                 : new PagedItems();
 
             // Derived range for the "Showing X to Y" label. With pageSize 12 and CurrentPage 3,
-            // ToPage is 36 and FromPage is 25. An empty result leaves CurrentPage at 0, giving
-            // ToPage 0 and FromPage -11.
+            // ToPage is 36 and FromPage is 25, and ToPage stops at the total on a shorter last
+            // page. An empty result leaves CurrentPage at 0, giving ToPage 0 and FromPage -11.
             ToPage = pageSize * (_items.CurrentPage);
             FromPage = ToPage -  (pageSize - 1);
+            ToPage = Math.Min(ToPage, _items.TotalRecord);
             // TotalPage arrives as a double and goes through its string form, so a value of 4
             // becomes "4" and parses to 4.
             TotalPages = int.Parse(_items.TotalPage.ToString() ?? "0");
@@ -349,6 +371,7 @@ namespace ZalviLor.Views.Shared.Components.Vendor
         private async void search(ChangeEventArgs e)
         {
             searchValue = e.Value?.ToString(); 
+            pageNumber = 1;
             await LoadVendorsAsync();
         }
 
@@ -364,6 +387,8 @@ namespace ZalviLor.Views.Shared.Components.Vendor
                 if (searchValue != value)
                 {
                     searchValue = value;
+                    // A new search starts at its first page, which always exists.
+                    pageNumber = 1;
                     OnSearchChanged(); // trigger event
                 }
             }

@@ -15,23 +15,49 @@ namespace ZalviLor.Tests;
 public class ComponentTests : IDisposable
 {
     private readonly BunitContext context = new();
+    private readonly CountingHandler handler = new();
 
     public ComponentTests()
     {
         context.Services.AddSingleton(Options.Create(new AppSettings()));
-        context.Services.AddSingleton(new HttpClient());
+        context.Services.AddSingleton(new HttpClient(handler));
         DBConn.HttpString = AppFixture.Api;
     }
 
     [Fact]
-    public void A_refused_answer_leaves_the_list_loading()
+    public void The_list_loads_through_the_injected_client()
+    {
+        DBConn.ApiKeyString = AppFixture.ApiKey;
+        var list = context.Render<_qr>();
+        list.WaitForAssertion(() => Assert.Contains("Osaka", list.Markup));
+        Assert.Equal(1, handler.Sent);
+    }
+
+    /// <summary>
+    /// A refused key or an API that can't be reached gives the empty list, not "Loading..." for good.
+    /// </summary>
+    [Theory]
+    [InlineData(AppFixture.Api, "not-the-key")]
+    [InlineData("http://127.0.0.1:1", AppFixture.ApiKey)]
+    public void A_failed_first_load_shows_no_record(string api, string key)
     {
         var output = new StringWriter();
         Console.SetOut(output);
-        DBConn.ApiKeyString = "not-the-key";
+        (DBConn.HttpString, DBConn.ApiKeyString) = (api, key);
         var list = context.Render<_qr>();
         list.WaitForAssertion(() => Assert.Contains("API Error:", output.ToString()));
-        Assert.Contains("Loading...", list.Markup);
+        list.WaitForAssertion(() => Assert.Contains("No Record Found!", list.Markup));
+    }
+
+    private sealed class CountingHandler() : DelegatingHandler(new HttpClientHandler())
+    {
+        public int Sent;
+
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            Sent++;
+            return base.SendAsync(request, cancellationToken);
+        }
     }
 
     public void Dispose()

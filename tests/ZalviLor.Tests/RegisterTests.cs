@@ -33,6 +33,7 @@ public class RegisterTests(AppFixture app) : ScreenTest(app)
     public async Task Filters_narrow_users_and_clear_brings_all_back()
     {
         var page = await Open("/Register");
+        await ToPageTwo(page);
         await page.ClickAsync("button.filter");
         await Expect(page.Locator(".filterModal")).ToBeVisibleAsync();
         await page.SelectOptionAsync("#corporateFilterBlazor", "3");

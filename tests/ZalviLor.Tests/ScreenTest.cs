@@ -25,15 +25,23 @@ public abstract class ScreenTest(AppFixture app)
     }
 
     /// <summary>
-    /// A search keeps the rows that hold the text; one that matches nothing shows "No Record Found!".
+    /// A search from page 2 keeps the rows that hold the text, from its first page; one that matches
+    /// nothing shows "No Record Found!".
     /// </summary>
     protected static async Task SearchNarrows(IPage page, string table, string text, int count)
     {
+        await ToPageTwo(page);
         await SearchFor(page, text);
         await Expect(page.Locator(table + " tbody tr")).ToHaveCountAsync(count);
         await Expect(page.Locator(table + " tbody tr", new() { HasText = text })).ToHaveCountAsync(count);
         await SearchFor(page, "no such row");
         await Expect(page.Locator(table + " tbody")).ToHaveTextAsync("No Record Found!");
+    }
+
+    protected static async Task ToPageTwo(IPage page)
+    {
+        await page.GetByText("Next", new() { Exact = true }).ClickAsync();
+        await Expect(page.GetByText("Page 2 of")).ToBeVisibleAsync();
     }
 
     /// <summary>

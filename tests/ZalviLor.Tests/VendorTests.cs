@@ -47,6 +47,7 @@ public class VendorTests(AppFixture app) : ScreenTest(app)
     public async Task Business_type_filter_keeps_its_vendors_and_clear_brings_all_back()
     {
         var page = await Open("/Vendor");
+        await ToPageTwo(page);
         await page.GetByText("Filter By Business Type").ClickAsync();
         await Expect(page.Locator(".filterBtype")).ToHaveCountAsync(5);
         await page.Locator("label", new() { HasText = "Hotel" }).Locator(".filterBtype").CheckAsync();
