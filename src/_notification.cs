@@ -269,17 +269,7 @@ namespace ZalviLor.Views.Shared.Components
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", ApiKey);
                 StringContent content = new StringContent(JsonConvert.SerializeObject(_DataPagination), Encoding.UTF8, "application/json");
 
-                HttpResponseMessage? sent = null;
-                try
-                {
-                    sent = await client.PostAsync(url, content);
-                }
-                catch (HttpRequestException ex)
-                {
-                    Console.WriteLine("API Error: " + ex.Message);
-                }
-                // A network error is handled as a failed call.
-                using HttpResponseMessage response = sent ?? new HttpResponseMessage(System.Net.HttpStatusCode.ServiceUnavailable);
+                using HttpResponseMessage response = await AuthSystem.Manager.DBConn.PostAsync(client, url, content);
                 {
                     string responseBody = await response.Content.ReadAsStringAsync();
 

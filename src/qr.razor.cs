@@ -295,17 +295,7 @@ namespace ZalviLor.Views.Shared.Components
             // The API key is sent as a bearer token on every request.
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", ApiKey);
             var jsonContent = new StringContent(JsonConvert.SerializeObject(parameters), Encoding.UTF8, "application/json");
-            HttpResponseMessage? sent = null;
-            try
-            {
-                sent = await client.PostAsync(url, jsonContent);
-            }
-            catch (HttpRequestException ex)
-            {
-                Console.WriteLine("API Error: " + ex.Message);
-            }
-            // A network error is handled as a failed call.
-            using (var response = sent ?? new HttpResponseMessage(System.Net.HttpStatusCode.ServiceUnavailable))
+            using (var response = await AuthSystem.Manager.DBConn.PostAsync(client, url, jsonContent))
             {
                 string jsonData = await response.Content.ReadAsStringAsync();
 

@@ -61,17 +61,7 @@ namespace ZalviLor.Views.Shared.Components.Offering
 
             var content = new StringContent(JsonConvert.SerializeObject(payload), Encoding.UTF8, "application/json");
             var load = ++loadCount;
-            HttpResponseMessage? sent = null;
-            try
-            {
-                sent = await client.PostAsync(apiF1Url, content);
-            }
-            catch (HttpRequestException ex)
-            {
-                Console.WriteLine("API Error: " + ex.Message);
-            }
-            // A network error is handled as a failed call.
-            using var response = sent ?? new HttpResponseMessage(System.Net.HttpStatusCode.ServiceUnavailable);
+            using var response = await AuthSystem.Manager.DBConn.PostAsync(client, apiF1Url, content);
             var responseString = await response.Content.ReadAsStringAsync();
             // The answer of a load that a later one has overtaken is dropped, so the table follows
             // the newest search.

@@ -188,17 +188,7 @@ namespace ZalviLor.Views.Shared.Components.Registration
             var endpoint = apiUrl + "/api/ApiRegister/UserList";
             httpClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", ApiKey);
             var newPostJson = new StringContent(JsonConvert.SerializeObject(pm), System.Text.Encoding.UTF8, "application/json");
-            HttpResponseMessage? sent = null;
-            try
-            {
-                sent = await httpClient.PostAsync(endpoint, newPostJson);
-            }
-            catch (HttpRequestException ex)
-            {
-                Console.WriteLine("API Error: " + ex.Message);
-            }
-            // A network error is handled as a failed call.
-            using (var response = sent ?? new HttpResponseMessage(System.Net.HttpStatusCode.ServiceUnavailable))
+            using (var response = await AuthSystem.Manager.DBConn.PostAsync(httpClient, endpoint, newPostJson))
             {
                 string apiResponse = await response.Content.ReadAsStringAsync();
                 // A failed call returns before _list is set. The table keeps the previous results,

@@ -230,17 +230,7 @@ namespace ZalviLor.Views.Shared.Components.Vendor
             var content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
 
             var load = ++loadCount;
-            HttpResponseMessage? sent = null;
-            try
-            {
-                sent = await client.PostAsync(url, content);
-            }
-            catch (HttpRequestException ex)
-            {
-                Console.WriteLine("API Error: " + ex.Message);
-            }
-            // A network error is handled as a failed call.
-            using var response2 = sent ?? new HttpResponseMessage(System.Net.HttpStatusCode.ServiceUnavailable);
+            using var response2 = await AuthSystem.Manager.DBConn.PostAsync(client, url, content);
             var responseContent = await response2.Content.ReadAsStringAsync();
 
             // The answer of a load that a later one has overtaken is dropped, so the table follows
