@@ -290,12 +290,11 @@ namespace ZalviLor.Views.Shared.Components
                 sorting = new { sortBy, sort }
             };
             var list = new List<PagedItems>();
-            HttpClient client = Http;
             var url = apiUrl + "/api/ApiAuditTrail/QRTrailList";
             // The API key is sent as a bearer token on every request.
-            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", ApiKey);
+            Http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", ApiKey);
             var jsonContent = new StringContent(JsonConvert.SerializeObject(parameters), Encoding.UTF8, "application/json");
-            using (var response = await AuthSystem.Manager.DBConn.PostAsync(client, url, jsonContent))
+            using (var response = await AuthSystem.Manager.DBConn.PostAsync(Http, url, jsonContent))
             {
                 string jsonData = await response.Content.ReadAsStringAsync();
 

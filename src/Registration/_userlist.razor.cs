@@ -184,11 +184,10 @@ namespace ZalviLor.Views.Shared.Components.Registration
                 FilterGender = "",
             };
             List<PagedItems>? list = new List<PagedItems>();
-            HttpClient httpClient = Http;
             var endpoint = apiUrl + "/api/ApiRegister/UserList";
-            httpClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", ApiKey);
+            Http.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", ApiKey);
             var newPostJson = new StringContent(JsonConvert.SerializeObject(pm), System.Text.Encoding.UTF8, "application/json");
-            using (var response = await AuthSystem.Manager.DBConn.PostAsync(httpClient, endpoint, newPostJson))
+            using (var response = await AuthSystem.Manager.DBConn.PostAsync(Http, endpoint, newPostJson))
             {
                 string apiResponse = await response.Content.ReadAsStringAsync();
                 // A failed call returns before _list is set. The table keeps the previous results,

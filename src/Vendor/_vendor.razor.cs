@@ -162,10 +162,9 @@ namespace ZalviLor.Views.Shared.Components.Vendor
             try
             {
                 string BTypeapiUrl = apiUrl + "/api/ApiBusinessType/BusinessTypeListv2";
-                HttpClient client = Http;
-                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", ApiKey);
+                Http.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", ApiKey);
 
-                string jsonResponse = await client.GetStringAsync(BTypeapiUrl);
+                string jsonResponse = await Http.GetStringAsync(BTypeapiUrl);
 
                 var result = JsonConvert.DeserializeObject<List<BusinessTypeBlazorVM>>(jsonResponse);
                 // A null or empty response becomes an empty list, so the filter panel renders with
@@ -220,17 +219,16 @@ namespace ZalviLor.Views.Shared.Components.Vendor
             };
 
             var response = new List<PagedItems>();
-            HttpClient client = Http;
             string url = apiUrl + "/api/ApiVendor/VendorListCMS";
 
-            client.DefaultRequestHeaders.Authorization =
+            Http.DefaultRequestHeaders.Authorization =
                 new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", ApiKey);
 
             var json = JsonConvert.SerializeObject(searchRequest);
             var content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
 
             var load = ++loadCount;
-            using var response2 = await AuthSystem.Manager.DBConn.PostAsync(client, url, content);
+            using var response2 = await AuthSystem.Manager.DBConn.PostAsync(Http, url, content);
             var responseContent = await response2.Content.ReadAsStringAsync();
 
             // The answer of a load that a later one has overtaken is dropped, so the table follows
