@@ -303,7 +303,7 @@ namespace ZalviLor.Views.Shared.Components
                 ToPage = Math.Min(ToPage, notifications.TotalRecord);
                 // TotalPage comes back as a double and is parsed through its string form, so a
                 // fractional value would throw here.
-                TotalPages = int.Parse(notifications.TotalPage.ToString() ?? "0");
+                TotalPages = int.Parse(notifications.TotalPage.ToString());
             }
         }
 

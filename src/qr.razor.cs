@@ -330,7 +330,7 @@ namespace ZalviLor.Views.Shared.Components
             // TotalPage arrives as a double and is turned into an int by parsing its text, so a
             // whole number such as 4 parses to 4, while a fractional value would make int.Parse
             // throw.
-            TotalPages = int.Parse(_list.TotalPage.ToString() ?? "0");
+            TotalPages = int.Parse(_list.TotalPage.ToString());
             StateHasChanged();
         }
         /// <summary>
@@ -346,10 +346,10 @@ namespace ZalviLor.Views.Shared.Components
         }
         private bool CanGoPrev => _list?.CurrentPage > 1;
         /// <summary>
-        /// CurrentPage is cast to double so it can be compared with the double TotalPage; with no
-        /// list loaded the comparison is false.
+        /// CurrentPage is compared with the double TotalPage; with no list loaded the comparison is
+        /// false.
         /// </summary>
-        private bool CanGoNext => (double?)_list?.CurrentPage < _list?.TotalPage;
+        private bool CanGoNext => _list?.CurrentPage < _list?.TotalPage;
         private async Task SortBy(string sortedBy)
         {
             // Each header click flips the direction whatever column was clicked, so the first

@@ -88,7 +88,7 @@ namespace ZalviLor.Views.Shared.Components.Offering
             }
             // An empty or unparsable response still yields a PagedItems, so the markup leaves the
             // "Loading..." state.
-            offerings = result != null && result.Count > 0 ? result[0] : new PagedItems() { }; ;
+            offerings = result != null && result.Count > 0 ? result[0] : new PagedItems();
             // Worked example with pageSize 12 and CurrentPage 3: ToPage = 36 and FromPage = 36 -
             // 11 = 25, giving "Showing 25 to 36", or to the total on a shorter last page.
             ToPage = pageSize * offerings.CurrentPage;

@@ -219,7 +219,7 @@ namespace ZalviLor.Views.Shared.Components.Registration
             ToPage = Math.Min(ToPage, _list.TotalRecord);
             // TotalPage arrives as a double. It goes through its string form, so 4.0 becomes "4"
             // and parses to 4. A value with a fraction would not parse.
-            TotalPages = int.Parse(_list.TotalPage.ToString() ?? "0");
+            TotalPages = int.Parse(_list.TotalPage.ToString());
             StateHasChanged();
         }
         private async void search(ChangeEventArgs e)

@@ -271,7 +271,7 @@ namespace ZalviLor.Views.Shared.Components.Vendor
             ToPage = Math.Min(ToPage, _items.TotalRecord);
             // TotalPage arrives as a double and goes through its string form, so a value of 4
             // becomes "4" and parses to 4.
-            TotalPages = int.Parse(_items.TotalPage.ToString() ?? "0");
+            TotalPages = int.Parse(_items.TotalPage.ToString());
             StateHasChanged();
 
         }
