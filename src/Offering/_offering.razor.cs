@@ -5,7 +5,6 @@ using System.Net.Http.Headers;
 using System.Text;
 using AuthSystem.Models;
 using Microsoft.AspNetCore.Mvc;
-using static NPOI.HSSF.Util.HSSFColor;
 using Microsoft.AspNetCore.Http;
 using System.Net.Http;
 using Newtonsoft.Json;
