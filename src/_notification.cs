@@ -260,7 +260,7 @@ namespace ZalviLor.Views.Shared.Components
                 }
             };
 
-            List<PagedItems> request = new List<PagedItems>();
+            List<PagedItems> list = new List<PagedItems>();
             // A new client is built per call with the bearer key, and the injected Http is not
             // used here.
             using (HttpClient client = new HttpClient())
@@ -285,7 +285,7 @@ namespace ZalviLor.Views.Shared.Components
                     {
                         // The service answers with a list; only its first element is used as the
                         // page.
-                        request = JsonConvert.DeserializeObject<List<PagedItems>>(responseBody);
+                        list = JsonConvert.DeserializeObject<List<PagedItems>>(responseBody);
                     }
                     catch (Exception ex)
                     {
@@ -295,7 +295,7 @@ namespace ZalviLor.Views.Shared.Components
                 }
                 // A missing or empty list falls back to an empty page with CurrentPage 0, which
                 // turns off both Previous and Next.
-                notifications = request?.Count > 0 ? request[0] : new PagedItems();
+                notifications = list?.Count > 0 ? list[0] : new PagedItems();
                 // Example with pageSize 15 and page 3: ToPage is 45 and FromPage is 31. ToPage is
                 // clamped to TotalRecord on the last page.
                 ToPage = pageSize * notifications.CurrentPage;

@@ -53,13 +53,13 @@ namespace ZalviLor.Views.Shared.Components.Offering
                 sort = new { sortBy = sortBy, sort = sort }
             };
             List<PagedItems>? result = new List<PagedItems>();
-            var apiF1Url = apiUrl + "/api/ApiOffering/CMSOfferingListV2";
+            var url = apiUrl + "/api/ApiOffering/CMSOfferingListV2";
 
             Http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", ApiKey);
 
             var content = new StringContent(JsonConvert.SerializeObject(payload), Encoding.UTF8, "application/json");
             var load = ++loadCount;
-            using var response = await AuthSystem.Manager.DBConn.PostAsync(Http, apiF1Url, content);
+            using var response = await AuthSystem.Manager.DBConn.PostAsync(Http, url, content);
             var responseString = await response.Content.ReadAsStringAsync();
             // The answer of a load that a later one has overtaken is dropped, so the table follows
             // the newest search.

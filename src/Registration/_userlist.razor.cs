@@ -149,7 +149,7 @@ namespace ZalviLor.Views.Shared.Components.Registration
         /// This flips the visibility of the filter panel. Its display style is driven by
         /// isFilterDisplay.
         /// </summary>
-        private async Task isModalShow()
+        private async Task ToggleFilterModal()
         {
             if (isFilterDisplay == false)
             {

@@ -44,7 +44,7 @@ namespace ZalviLor.Views.Shared.Components.Vendor
         private bool showLoading = false;
         string viewStatus = "Inactive";
 
-        string confirmatationMessage = "Deactivate";
+        string confirmationMessage = "Deactivate";
 
         /// <summary>
         /// Reloads after the dialog closes so any added or edited vendor appears in the list.
@@ -218,7 +218,7 @@ namespace ZalviLor.Views.Shared.Components.Vendor
                 }
             };
 
-            var response = new List<PagedItems>();
+            var list = new List<PagedItems>();
             string url = apiUrl + "/api/ApiVendor/VendorListCMS";
 
             Http.DefaultRequestHeaders.Authorization =
@@ -228,8 +228,8 @@ namespace ZalviLor.Views.Shared.Components.Vendor
             var content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
 
             var load = ++loadCount;
-            using var response2 = await AuthSystem.Manager.DBConn.PostAsync(Http, url, content);
-            var responseContent = await response2.Content.ReadAsStringAsync();
+            using var response = await AuthSystem.Manager.DBConn.PostAsync(Http, url, content);
+            var responseContent = await response.Content.ReadAsStringAsync();
 
             // The answer of a load that a later one has overtaken is dropped, so the table follows
             // the newest search.
@@ -240,7 +240,7 @@ namespace ZalviLor.Views.Shared.Components.Vendor
 
             // On a non-success status this returns before _items is touched, so the previously
             // loaded page stays on screen; a failed first load gives the empty page.
-            if (!response2.IsSuccessStatusCode)
+            if (!response.IsSuccessStatusCode)
             {
                 Console.WriteLine("API Error: " + responseContent);
                 _items ??= new PagedItems();
@@ -249,7 +249,7 @@ namespace ZalviLor.Views.Shared.Components.Vendor
 
             try
             {
-                response = JsonConvert.DeserializeObject<List<PagedItems>>(responseContent);
+                list = JsonConvert.DeserializeObject<List<PagedItems>>(responseContent);
             }
             catch (Exception ex)
             {
@@ -259,8 +259,8 @@ namespace ZalviLor.Views.Shared.Components.Vendor
 
             // The API answers with a JSON array and only its first element is used. A null or
             // empty array yields a blank PagedItems, so the table shows "No Record Found!".
-            _items = response != null && response.Count > 0
-                ? response[0]
+            _items = list != null && list.Count > 0
+                ? list[0]
                 : new PagedItems();
 
             // Derived range for the "Showing X to Y" label. With pageSize 12 and CurrentPage 3,
@@ -396,15 +396,15 @@ namespace ZalviLor.Views.Shared.Components.Vendor
             // prompt is chosen from the same value.
             if(viewStatus == "Inactive")
             {
-                confirmatationMessage = "Are you sure you want to deactivate this vendor? Linked offerings will be automatically expired. Do you want to continue?";
+                confirmationMessage = "Are you sure you want to deactivate this vendor? Linked offerings will be automatically expired. Do you want to continue?";
             }
             else
             {
-                confirmatationMessage = "Are you sure you want to activate this vendor?";
+                confirmationMessage = "Are you sure you want to activate this vendor?";
             }
             // The script shows the confirmation, posts to the controller, and then calls
             // JsFinishedSubmit through the stored reference.
-            await JS.InvokeVoidAsync("DeleteVendor", Id, confirmatationMessage);
+            await JS.InvokeVoidAsync("DeleteVendor", Id, confirmationMessage);
         }
 
         private DotNetObjectReference<_vendor> objRef;
