@@ -14,6 +14,9 @@ namespace ZalviLor.Views.Shared.Components.Vendor
         [Inject]
         private GlobalVariable globalVariable { get; set; }
 
+        [Inject]
+        private HttpClient Http { get; set; }
+
         [Parameter]
         public EventCallback OnClose { get; set; }
 
@@ -23,22 +26,16 @@ namespace ZalviLor.Views.Shared.Components.Vendor
         private VendorModelVM vendor = new VendorModelVM();
         private List<BusinessTypeBlazorVM> businessTypes = new List<BusinessTypeBlazorVM>();
 
-        private HttpClient NewClient()
-        {
-            HttpClient client = new HttpClient();
-            client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", ApiKey);
-            return client;
-        }
-
         protected override async Task OnInitializedAsync()
         {
+            Http.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", ApiKey);
             businessTypes = JsonConvert.DeserializeObject<List<BusinessTypeBlazorVM>>(
-                await NewClient().GetStringAsync(apiUrl + "/api/ApiBusinessType/BusinessTypeListv2"));
+                await Http.GetStringAsync(apiUrl + "/api/ApiBusinessType/BusinessTypeListv2"));
             vendor.BusinessTypeId = businessTypes.FirstOrDefault()?.Id;
             if (globalVariable.Id != 0)
             {
                 vendor = JsonConvert.DeserializeObject<VendorModelVM>(
-                    await NewClient().GetStringAsync(apiUrl + "/api/ApiVendor/GetVendor/" + globalVariable.Id));
+                    await Http.GetStringAsync(apiUrl + "/api/ApiVendor/GetVendor/" + globalVariable.Id));
             }
         }
 
@@ -64,7 +61,7 @@ namespace ZalviLor.Views.Shared.Components.Vendor
                 vendor.FeatureImg
             };
             var content = new StringContent(JsonConvert.SerializeObject(payload), System.Text.Encoding.UTF8, "application/json");
-            using var response = await NewClient().PostAsync(apiUrl + "/api/ApiVendor/SaveVendor", content);
+            using var response = await Http.PostAsync(apiUrl + "/api/ApiVendor/SaveVendor", content);
             await Close();
         }
 
